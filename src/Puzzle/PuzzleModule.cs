@@ -70,7 +70,7 @@ public class PuzzleModule : MonoBehaviour
             return;
         }
 
-        if (Input.GetMouseButtonDown(0) && CHInput.Raycast(myCamera,out hit,100.0f)){
+        if (Input.GetMouseButtonDown(0) && CHInput.Raycast(myCamera,ref hit,100.0f)){
             this.hitObject = hit.transform.parent;
             this.hitObject.position= new Vector3(this.hitObject.position.x,3,this.hitObject.position.z);
             screenPoint = myCamera.WorldToScreenPoint(this.hitObject.position);

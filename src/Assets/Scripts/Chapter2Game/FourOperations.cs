@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using CHBase;
-using CHEngine;
 
 public class FourOperations : MonoBehaviour,IGame {
 
