@@ -36,26 +36,33 @@ namespace Player
 			var output = new StringBuilder();
 			string[] words = line.Trim().Split(' ', 2);
 			string rest = words.Length > 1 ? words[1] : string.Empty;
-			float[] n = Array.ConvertAll(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries), Number);
-			switch (words[0])
+			Func<int, float> n = i => float.Parse(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)[i], CultureInfo.InvariantCulture);
+			try
 			{
-			case "click": Host.Click(n[0], n[1]); break;
-			case "drag": Host.Drag(n[0], n[1], n[2], n[3]); break;
-			case "key": Host.Key(Enum.Parse<KeyCode>(rest, true)); break;
-			case "type": Host.Type(rest); break;
-			case "photo": AdsPlugin.NextPhoto = rest; break;
-			case "wait": Host.Wait(n[0]); break;
-			case "pause": Host.Pause(true); break;
-			case "resume": Host.Pause(false); break;
-			case "show":
-				foreach (var entry in Host.DrawLog)
+				switch (words[0])
 				{
-					output.AppendLine(entry.ToString());
+				case "click": Host.Click(n(0), n(1)); break;
+				case "drag": Host.Drag(n(0), n(1), n(2), n(3)); break;
+				case "key": Host.Key(Enum.Parse<KeyCode>(rest, true)); break;
+				case "type": Host.Type(rest); break;
+				case "photo": AdsPlugin.NextPhoto = rest; break;
+				case "wait": Host.Wait(n(0)); break;
+				case "pause": Host.Pause(true); break;
+				case "resume": Host.Pause(false); break;
+				case "show":
+					foreach (var entry in Host.DrawLog)
+					{
+						output.AppendLine(entry.ToString());
+					}
+					break;
+				case "quit": Host.Shutdown(); Ended = true; break;
+				case "": break;
+				default: output.AppendLine("commands: click x y, drag x1 y1 x2 y2, key NAME, type TEXT, photo PATH, wait SECONDS, pause, resume, show, quit"); break;
 				}
-				break;
-			case "quit": Host.Shutdown(); Ended = true; break;
-			case "": break;
-			default: output.AppendLine("commands: click x y, drag x1 y1 x2 y2, key NAME, type TEXT, photo PATH, wait SECONDS, pause, resume, show, quit"); break;
+			}
+			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+			{
+				output.AppendLine("bad command: " + line);
 			}
 			if (Host.QuitRequested && !Ended)
 			{
@@ -67,11 +74,6 @@ namespace Player
 				output.AppendLine("log: " + Host.Log[logShown]);
 			}
 			return output.ToString();
-		}
-
-		static float Number(string text)
-		{
-			return float.Parse(text, CultureInfo.InvariantCulture);
 		}
 	}
 }

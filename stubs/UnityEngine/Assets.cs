@@ -126,7 +126,7 @@ namespace UnityEngine
 
 		internal static string Decode(byte[] b)
 		{
-			string s = Encoding.UTF8.GetString(b ?? new byte[0]);
+			string s = Encoding.UTF8.GetString(b);
 			return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 		}
 	}
@@ -168,7 +168,8 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1;
 		bool playing;
-		float startTime, pausedAt, oneShotsEnd;
+		double startTime, oneShotsEnd;
+		float pausedAt;
 
 		// A new clip stops the old one and starts at 0.
 		public AudioClip clip
@@ -177,37 +178,26 @@ namespace UnityEngine
 			set { if (value != current) { current = value; playing = false; pausedAt = 0; } }
 		}
 
-		float Position
-		{
-			get
-			{
-				if (!playing) return pausedAt;
-				float t = Time.time - startTime, len = clip ? clip.length : 0;
-				return loop && len > 0 ? t % len : Math.Min(t, len);
-			}
-		}
-
-		bool Running => playing && clip && (loop || Time.time - startTime < clip.length);
-
-		public bool isPlaying => Running || Time.time < oneShotsEnd;
+		double Elapsed => Time.now - startTime;
+		bool Running => playing && clip && (loop || Elapsed < clip.length - 1e-4);
+		public bool isPlaying => Running || Time.now < oneShotsEnd - 1e-4;
+		// seconds into the clip; 0 once it has ended
+		float Position => !playing ? pausedAt : !Running ? 0 : (float)(loop && clip.length > 0 ? Elapsed % clip.length : Elapsed);
 
 		public int timeSamples
 		{
-			get => clip && Running ? (int)(Position * clip.frequency) : clip && !playing ? (int)(pausedAt * clip.frequency) : 0;
+			get => clip ? (int)(Position * clip.frequency + 1e-3) : 0;
 			set
 			{
-				float t = clip && clip.frequency > 0 ? (float)value / clip.frequency : 0;
-				pausedAt = t;
-				startTime = Time.time - t;
+				pausedAt = clip && clip.frequency > 0 ? (float)value / clip.frequency : 0;
+				startTime = Time.now - pausedAt;
 			}
 		}
 
 		public void Play()
 		{
 			if (!clip) return;
-			float from = playing ? 0 : pausedAt;
-			if (from >= clip.length) from = 0;
-			startTime = Time.time - from;
+			startTime = Time.now - (playing || pausedAt >= clip.length ? 0 : pausedAt);
 			playing = true;
 		}
 
@@ -215,8 +205,7 @@ namespace UnityEngine
 
 		public void Pause()
 		{
-			if (!playing) return;
-			pausedAt = Running ? Position : 0;
+			pausedAt = Position;
 			playing = false;
 		}
 
@@ -224,7 +213,7 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
-			if (clip) oneShotsEnd = Math.Max(oneShotsEnd, Time.time + clip.length);
+			if (clip) oneShotsEnd = Math.Max(oneShotsEnd, Time.now + clip.length);
 		}
 	}
 }

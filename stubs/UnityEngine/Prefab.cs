@@ -42,7 +42,7 @@ namespace UnityEngine
 				{
 					string typeName = ce.GetProperty("type").GetString();
 					Type t = FindType(typeName) ?? throw new Exception("prefab: no component type " + typeName);
-					Component c = go.GetComponent(t) ?? go.AddComponent(t);
+					Component c = go.AddComponent(t);
 					all.Add(c);
 					if (c is Animation a && ce.TryGetProperty("clips", out JsonElement clips))
 					{
@@ -96,13 +96,15 @@ namespace UnityEngine
 		{
 			Type t = typeof(Object).Assembly.GetType("UnityEngine." + name);
 			if (t != null) return t;
-			foreach (Assembly a in AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly).Assemblies)
+			var assemblies = AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly).Assemblies.ToList();
+			// the full name (the game's types are global), else a namespaced type of that name
+			t = assemblies.Select(a => a.GetType(name)).FirstOrDefault(x => x != null);
+			foreach (Assembly a in assemblies)
 			{
-				try { t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name); }
+				try { t ??= a.GetTypes().FirstOrDefault(x => x.Name == name); }
 				catch (ReflectionTypeLoadException) { }
-				if (t != null) return t;
 			}
-			return null;
+			return t;
 		}
 	}
 }

@@ -87,7 +87,7 @@ namespace UnityEngine
 	// a bare file name finds a file in any folder.
 	public class AssetBundle : Object
 	{
-		Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+		readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
 		readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
 		internal static AssetBundle FromZip(byte[] data)

@@ -140,11 +140,11 @@ namespace UnityEngine
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		string playing;
-		float startTime;
+		double startTime;
 
 		public AnimationState this[string name] => clips.TryGetValue(name, out float len) ? new AnimationState { name = name, length = len } : null;
 
-		public bool isPlaying => playing != null && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || Time.time - startTime < clips[playing]);
+		public bool isPlaying => playing != null && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || Time.now - startTime < clips[playing] - 1e-4);
 
 		public bool Play() => defaultClip != null && Play(defaultClip);
 
@@ -152,7 +152,7 @@ namespace UnityEngine
 		{
 			if (name == null || !clips.ContainsKey(name)) return false;
 			playing = name;
-			startTime = Time.time;
+			startTime = Time.now;
 			return true;
 		}
 

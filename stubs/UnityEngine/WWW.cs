@@ -51,7 +51,7 @@ namespace UnityEngine
 				data = await response.Content.ReadAsByteArrayAsync(token).ConfigureAwait(false);
 				if (!response.IsSuccessStatusCode) err = (int)response.StatusCode + " " + response.ReasonPhrase;
 			}
-			catch (Exception e) { err = e.Message; }
+			catch (Exception e) { err ??= e.Message; }
 		}
 
 		int Frames => Time.frameCount - startFrame;
@@ -63,7 +63,7 @@ namespace UnityEngine
 				if (disposed) return true;
 				if (!http) return Frames >= 1;
 				if (Frames < HttpFrames) return false;
-				try { fetch.Wait(); } catch (Exception) { }
+				fetch.Wait();
 				return true;
 			}
 		}

@@ -403,6 +403,9 @@ public class ShowPageView : MonoBehaviour
 			currentClips.AutoChange = !currentClips.AutoChange;
 		}
 		GUI.Label (pageIndexRect,string.Format ("{0}/{1}",currentItemID+1,items.Count), remainingStyle);
+		if (GUI.Button (pageIndexRect, string.Empty, GUIStyle.none)) {
+			RemoteControl_OnSelect (2);
+		}
 
 
 		GUI.BeginGroup(clipsGroup);

@@ -39,19 +39,19 @@ public class AwardNotesDialogBox : MonoBehaviour
 		screen.Recalc();
 		screen.Height = screen.IsPhone ? 1200 : 1536;
 
-		if (Event.current.type == EventType.KeyUp && Event.current.keyCode == KeyCode.Escape)
-		{
-			Event.current.Use();
-			Close();
-			return;
-		}
-
 		bgRect = new Rect((screen.Width - 1100) / 2f, (screen.Height - 760) / 2f, 1100f, 760f);
 		GUI.ModalWindow(105, screen.CanvasRect(bgRect), WindowFunc, string.Empty, GUIStyle.none);
 	}
 
 	void WindowFunc(int windowID)
 	{
+		//keys reach the modal window only
+		if (Event.current.type == EventType.KeyUp && Event.current.keyCode == KeyCode.Escape)
+		{
+			Event.current.Use();
+			Close();
+			return;
+		}
 		GUI.DrawTexture(screen.CanvasRect(0f, 0f, bgRect.width, bgRect.height), background);
 		titleStyle.fontSize = screen.FontSize(56);
 		notesStyle.fontSize = screen.FontSize(40);

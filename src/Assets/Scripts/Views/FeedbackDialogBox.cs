@@ -41,13 +41,6 @@ public class FeedbackDialogBox : MonoBehaviour
 		screen.Recalc();
 		screen.Height = screen.IsPhone ? 1200 : 1536;
 
-		if (Event.current.type == EventType.KeyUp && Event.current.keyCode == KeyCode.Escape)
-		{
-			Event.current.Use();
-			Close();
-			return;
-		}
-
 		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), bottom);
 		bgRect = new Rect((screen.Width - 1200) / 2f, (screen.Height - 720) / 2f, 1200f, 720f);
 		GUI.ModalWindow(103, screen.CanvasRect(bgRect), WindowFunc, string.Empty, GUIStyle.none);
@@ -55,6 +48,13 @@ public class FeedbackDialogBox : MonoBehaviour
 
 	void WindowFunc(int windowID)
 	{
+		//keys reach the modal window only
+		if (Event.current.type == EventType.KeyUp && Event.current.keyCode == KeyCode.Escape)
+		{
+			Event.current.Use();
+			Close();
+			return;
+		}
 		GUI.DrawTexture(screen.CanvasRect(0f, 0f, bgRect.width, bgRect.height), background);
 		titleStyle.fontSize = screen.FontSize(56);
 		fieldStyle.fontSize = screen.FontSize(40);

@@ -34,14 +34,6 @@ public class UpdateDialogBox : MonoBehaviour
 		screen.Recalc();
 		screen.Height = screen.IsPhone ? 1200 : 1536;
 
-		if (Event.current.type == EventType.KeyUp && (Event.current.keyCode == KeyCode.Escape || Event.current.keyCode == KeyCode.Return))
-		{
-			bool update = Event.current.keyCode == KeyCode.Return;
-			Event.current.Use();
-			Close(update);
-			return;
-		}
-
 		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), bottom);
 		bgRect = new Rect((screen.Width - 1000) / 2f, (screen.Height - 640) / 2f, 1000f, 640f);
 		GUI.ModalWindow(104, screen.CanvasRect(bgRect), WindowFunc, string.Empty, GUIStyle.none);
@@ -49,6 +41,14 @@ public class UpdateDialogBox : MonoBehaviour
 
 	void WindowFunc(int windowID)
 	{
+		//keys reach the modal window only
+		if (Event.current.type == EventType.KeyUp && (Event.current.keyCode == KeyCode.Escape || Event.current.keyCode == KeyCode.Return))
+		{
+			bool update = Event.current.keyCode == KeyCode.Return;
+			Event.current.Use();
+			Close(update);
+			return;
+		}
 		GUI.DrawTexture(screen.CanvasRect(0f, 0f, bgRect.width, bgRect.height), background);
 		textStyle.fontSize = screen.FontSize(48);
 		GUI.Label(screen.CanvasRect(0f, 60f, bgRect.width, 120f), "发现新版本！\nA new version is available!", textStyle);

@@ -278,6 +278,9 @@ public class GameView : MonoBehaviour {
 			Destroy(this);
 		}
 		
+		if(GUI.Button(screen.CanvasRect(screen.Width-148, 12, 128, 128), string.Empty, musicStyle)) {
+			RemoteControl_OnSelect(2);
+		}
 		pageScroller.OnDraw(groupRect);
 	
 		if(pageCount >=2) {
