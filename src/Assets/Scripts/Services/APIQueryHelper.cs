@@ -10,12 +10,7 @@ using UnityEngine;
 public static class APIQueryHelper
 {
 	public static string UrlPrefix;
-	static Runner runner;
 	static int musicRound; // CancelRequest moves it on: older music answers are dropped
-
-	class Runner : MonoBehaviour
-	{
-	}
 
 	public static void QueryEarlyLearningInfo(Action<EarlyLearningInfo> callback, string flag)
 	{
@@ -73,13 +68,7 @@ public static class APIQueryHelper
 	{
 		for (int i = 0; i < query.Length; i += 2)
 			path += (i == 0 ? "?" : "&") + query[i] + "=" + Uri.EscapeDataString(Convert.ToString(query[i + 1], CultureInfo.InvariantCulture));
-		if (!runner)
-		{
-			GameObject obj = new GameObject("APIQueryHelper");
-			UnityEngine.Object.DontDestroyOnLoad(obj);
-			runner = obj.AddComponent<Runner>();
-		}
-		runner.StartCoroutine(Request(UrlPrefix + path, callback, music ? musicRound : -1));
+		EngineBehaviour.Runner.StartCoroutine(Request(UrlPrefix + path, callback, music ? musicRound : -1));
 	}
 
 	static IEnumerator Request<T>(string url, Action<T> callback, int round) where T : class
