@@ -35,6 +35,10 @@ public sealed class GameRun : IDisposable
 		if (ownsServer) Server.Start();
 		string url = Server != null ? Server.Prefix : "http://127.0.0.1:9";
 		context = new Context();
+		foreach (var name in Own)
+		{
+			context.LoadFromAssemblyName(new AssemblyName(name));
+		}
 		var type = context.LoadFromAssemblyName(new AssemblyName("Player")).GetType("Player.Session");
 		session = Activator.CreateInstance(type, url, DataDir, Path.Combine(Root, "src", "Assets", "Resources"));
 		execute = type.GetMethod("Execute");

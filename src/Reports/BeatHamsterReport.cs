@@ -29,7 +29,7 @@ public class BeatHamsterReportHelper
             result.Scores.Add(difficulty.ToString(), new List<int>());
         }
 
-        if(result.Scores[difficulty.ToString()].Count>10){
+        if(result.Scores[difficulty.ToString()].Count>=10){
             //删除第0 个
             result.Scores[difficulty.ToString()].RemoveAt(0);
         }

@@ -20,7 +20,7 @@ public class FourOperationsReportHelper
             fourOperationsReport.Add(difficulty.ToString(), new List<int>());
         }
             
-        if(fourOperationsReport[difficulty.ToString()].Count>10){
+        if(fourOperationsReport[difficulty.ToString()].Count>=10){
             //删除第0 个
             fourOperationsReport[difficulty.ToString()].RemoveAt(0);
         }

@@ -85,6 +85,7 @@ namespace UnityEngine
 				Input.Add(EventType.MouseDrag, delta: new Vector2(Input.pointer.x - from.x, Input.pointer.y - from.y));
 				Frame();
 			}
+			Frames(25); // held still before the release, as a finger does (a dragged 3D piece follows with a lag)
 			MouseUp(x2, y2); Frame();
 		}
 

@@ -109,7 +109,7 @@ namespace UnityEngine
 			if (v is Array a)
 			{
 				var c = (Array)a.Clone();
-				for (int i = 0; i < c.Length; i++) c.SetValue(Remap(c.GetValue(i), map), i);
+				for (int i = 0; a.Rank == 1 && i < c.Length; i++) c.SetValue(Remap(c.GetValue(i), map), i);
 				return c;
 			}
 			if (v is IDictionary d && v.GetType().IsGenericType)

@@ -31,9 +31,10 @@ public class PageScroller
 		bool click = false;
 		GUI.BeginGroup(area);
 		Event e = Event.current;
-		if (e.type == EventType.MouseDown && GUI.enabled && new Rect(0, 0, area.width, area.height).Contains(e.mousePosition))
+		if (e.type == EventType.MouseDown)
 		{
-			pressed = true;
+			// a press elsewhere (or one whose release another control took) is no drag of these pages
+			pressed = GUI.enabled && new Rect(0, 0, area.width, area.height).Contains(e.mousePosition);
 			dragging = false;
 			pressPosition = e.mousePosition;
 		}
@@ -71,7 +72,13 @@ public class PageScroller
 		{
 			dragging = false;
 			e.Use();
-			MotionTo(Mathf.RoundToInt(offset));
+			// a swipe of a fifth of a page turns it
+			int target = Mathf.RoundToInt(offset);
+			if (target == page && Mathf.Abs(offset - page) > 0.2f)
+			{
+				target += offset > page ? 1 : -1;
+			}
+			MotionTo(target);
 		}
 	}
 

@@ -50,6 +50,8 @@ public class Scroller
 	public void ScrollListTo_Smooth(float position, float step, EaseType type)
 	{
 		int id = ++motion;
+		// a list that fits its view stays at the start
+		position = ContentExtents > ViewableArea ? position : 0f;
 		EvaluateAnimation.StartEasing(type, Position, position, step, value =>
 		{
 			if (id == motion)

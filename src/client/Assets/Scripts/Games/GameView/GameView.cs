@@ -183,6 +183,10 @@ public class GameView : MonoBehaviour {
 		}
 	}
 	private void GetGameRes(com.SoltaTra.Model.Game game) {
+		if(game.Locked) {	//the remote reaches locked games too: they open their purchase, as a click does
+			gameObject.AddComponent<PurchaseGameView>().Game = game;
+			return;
+		}
 		if(!ConfigHelper.Games.Contains(game.Module)){
 			SDKEvents.ErrorHandle(-1, "该游戏需在新版本软件上运行,请升级软件！\nThe game needs to run on the new version of the software, upgrade the software!");
 			return;
