@@ -72,6 +72,9 @@ public class GameTests
 		Assert.DoesNotContain("yinpai", screen);
 		run.Do("click 109 84", "wait 0.5");
 		Assert.Contains("label 1445,680,128,128 苹果", run.Show());
+		// Escape leaves the game only: the flash cards under it, enabled by it, don't take the same key
+		run.Do("click 195 1441", "wait 2", "click 1341 76", "wait 2", "key Escape", "wait 0.5");
+		Assert.Contains("label 1445,680,128,128 苹果", run.Show());
 	}
 
 	// The puzzle's pieces and their places on screen.

@@ -47,6 +47,7 @@ public class HomeTests
 		Assert.Contains("button 562,12,128,128 feedback", screen);
 		Assert.Contains("OpenURL http://home.example/", run.Do("click 350 76"));
 		run.Do("click 488 76", "wait 0.1");
+		Assert.Contains("发现新版本！", run.Show());
 		Assert.Contains("当前版本 Current version: 2", run.Show());
 		Assert.Contains("OpenURL http://home.example/", run.Do("click 854 978", "wait 0.1"));
 		Assert.DoesNotContain("updateTips", run.Show());
@@ -63,6 +64,23 @@ public class HomeTests
 		Assert.DoesNotContain("home", run.Do("key Menu", "show"));
 	}
 
+	// A server naming this build's version: no tip at the start, and the update button says it is the latest.
+	[Fact]
+	public void TheUpdateDialogSaysWhenThisIsTheLatestVersion()
+	{
+		string serverData = Directory.CreateTempSubdirectory("server").FullName;
+		string data = File.ReadAllText(Path.Combine(GameRun.Root, "stubs", "ApiServer", "data", "data.json"));
+		File.WriteAllText(Path.Combine(serverData, "data.json"), data.Replace("\"LatestVersion\": \"3\"", "\"LatestVersion\": \"2\""));
+		var server = new ApiServer.Server(serverData, 0);
+		server.Start();
+		using var run = new GameRun(sharedServer: server);
+		run.Do("wait 1");
+		Assert.DoesNotContain("updateTips", run.Show());
+		run.Do("key Menu", "click 488 76", "wait 0.1");
+		Assert.Contains("已是最新版本！", run.Show());
+		server.Stop();
+	}
+
 	[Fact]
 	public void MusicPlayerPagesPlaysCachesAndSearches()
 	{
@@ -72,6 +90,7 @@ public class HomeTests
 		Assert.Contains("button 224,190,780,125 小星星", screen);
 		Assert.Contains("button 1044,1205,780,125 采蘑菇的小姑娘", screen);
 		Assert.Contains("button 1848,700,128,128 next", screen);
+		Assert.Contains("label 874,1370,300,80 1/2", screen);
 		run.Do("click 1912 764", "wait 1");
 		screen = run.Show();
 		Assert.Contains("button 224,190,780,125 外婆的澎湖湾", screen);

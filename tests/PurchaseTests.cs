@@ -57,7 +57,7 @@ public class PurchaseTests
 	// thinks it has the points: nothing is unlocked, no points are spent.
 	[Theory]
 	[InlineData(true, "请选择要购买的内容！")]
-	[InlineData(false, "Error 10000")]
+	[InlineData(false, "Error 402: 积分余额不够！")]
 	public void ARefusedChapterPurchaseUnlocksNothing(bool deselect, string error)
 	{
 		using var run = new GameRun();
@@ -99,22 +99,21 @@ public class PurchaseTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
-	// Job 9: PurchaseViewByPhone, added by a caller: an SMS code instead of points.
+	// Job 9: PurchaseViewByPhone, added to the scene by the Player: an SMS code instead of points.
 	[Fact]
 	public void ChaptersAreBoughtByPhone()
 	{
 		using var run = new GameRun();
 		run.Do("wait 1", Later, "wait 0.5");
-		Type view = run.Get("EarlyLearningHelper.Basics").GetType().Assembly.GetType("PurchaseViewByPhone");
-		Activator.CreateInstance(run.Call("UnityEngine.GameObject", "Find", "Starter").GetType(), "Phone", new[] { view });
-		run.Do("wait 0.5", InView3, "wait 0.2");
+		Assert.Contains("add TYPE", run.Do("add NoSuchView"));
+		run.Do("add PurchaseViewByPhone", "wait 0.5", InView3, "wait 0.2");
 		Assert.Contains("label 1367,1097.5,260,40 30", run.Show()); // this view centres at half pixels
 		const string phone = "click 701 1209", sms = "click 947 1209", code = "click 1257 1209", submit = "click 1428 1209";
 		Assert.Contains("请输入手机号！", run.Do(sms, "wait 0.2"));
 		Assert.Contains("请输入手机号！", run.Do(submit, "wait 0.2"));
 		Assert.Contains("验证码已发送", run.Do(phone, "type 13800138000", sms, "wait 1"));
 		Assert.Contains("请输入验证码！", run.Do(submit, "wait 0.2"));
-		Assert.Contains("Error 10000", run.Do(code, "type 99999", submit, "wait 1"));
+		Assert.Contains("Error 403: 验证码错误！", run.Do(code, "type 99999", submit, "wait 1"));
 		Assert.Equal(1, ServerAuth(run, "Chapters", 3));
 		run.Do(code);
 		for (int i = 0; i < 5; i++)

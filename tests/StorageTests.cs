@@ -47,7 +47,7 @@ public class StorageTests
 		using (var run = new GameRun())
 		{
 			dataDir = run.DataDir;
-			run.Do("wait 1", "click 1194 978", "click 212 76", "pause");
+			run.Do("wait 1", "click 1194 978", "click 212 76", "click 1454 560", "wait 1", "click 884 1212", "wait 1", "pause"); // a purchase saves the info
 			Assert.DoesNotContain("BGMusicSwitch", File.ReadAllText(FilePath(run.DataDir, "config")));
 			Assert.Contains("{\"Key\":\"BGMusicSwitch\",\"Value\":\"0\"}", Stored(run, "config"));
 			Assert.Contains("\"Date\":\"" + DateTime.Today.ToString("d") + "\"", Stored(run, "historyReport"));
@@ -64,6 +64,8 @@ public class StorageTests
 			Assert.Equal("0", again.Call(Config, "get_BackgroundMusicSwitch"));
 			Assert.Contains(((IList)again.Get("EarlyLearningHelper.Chapters")).Cast<dynamic>(), c => (string)c.Name == "动物乐园");
 			Assert.Contains("button 148,12,128,128 musicOffTV", again.Show());
+			var cartoons = ((IList)again.Call("com.SoltaTra.Model.ContentsHelper", "get_Cartoons")).Cast<dynamic>().Select(c => (string)c.Name).ToList();
+			Assert.Equal(cartoons.Distinct(), cartoons); // the built-in cartoons once, though the saved list came with them
 		}
 	}
 

@@ -55,9 +55,14 @@ namespace Player
 						output.AppendLine(entry.ToString());
 					}
 					break;
+				case "add": // a new scene object with that game component, as a scene holds it
+					Type type = typeof(StarterHelper).Assembly.GetType(rest);
+					if (type == null || !type.IsSubclassOf(typeof(MonoBehaviour))) goto default;
+					new GameObject(rest, type);
+					break;
 				case "quit": Host.Shutdown(); Ended = true; break;
 				case "": break;
-				default: output.AppendLine("commands: click x y, drag x1 y1 x2 y2, key NAME, type TEXT, photo PATH, wait SECONDS, pause, resume, show, quit"); break;
+				default: output.AppendLine("commands: click x y, drag x1 y1 x2 y2, key NAME, type TEXT, photo PATH, wait SECONDS, pause, resume, show, add TYPE, quit"); break;
 				}
 			}
 			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)

@@ -97,7 +97,10 @@ namespace UnityEngine
 			var order = all.OrderByDescending(m => m.guiDepth).ToList();
 			inputPass = true;
 			foreach (var e in Input.events.ToArray())
-				for (int i = order.Count - 1; i >= 0 && e.t != EventType.Used; i--) Run(order[i], e);
+			{
+				var live = order.Where(m => m.Live).ToList(); // an event goes only to those enabled when it began
+				for (int i = live.Count - 1; i >= 0 && e.t != EventType.Used; i--) Run(live[i], e);
+			}
 			inputPass = false;
 			log = new List<DrawEntry>();
 			var repaint = new Event { t = EventType.Repaint, pos = Input.pointer };

@@ -88,7 +88,10 @@ public static class APIQueryHelper
 			{
 			}
 		}
-		if (result == null)
+		int status;
+		if (result == null && !string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text) && int.TryParse(www.error.Split(' ')[0], out status))
+			SDKEvents.ErrorHandle(status, www.text); // the server's refusal, as it said it
+		else if (result == null)
 			SDKEvents.ErrorHandle(10000, "连接网络失败，请确保您的设备已连接网络！\nConnect to the network fails, make sure your device is connected to the network!");
 		callback(result);
 	}

@@ -233,7 +233,7 @@ public class MusicPlayerView : MonoBehaviour
 		{
 			NextPage();
 		}
-		GUI.Label(screen.DesignRect(874f, 1370f, 300f, 80f), songs.Count == 0 ? "没有歌曲 No songs" : string.Format("{0}/{1}", pageIndex + 1, (songs.Count - 1) / numPerPage + 1), labelStyle);
+		GUI.Label(screen.DesignRect(874f, 1370f, 300f, 80f), songs.Count == 0 ? "没有歌曲 No songs" : string.Format("{0}/{1}", pageIndex + 1, Mathf.Max((songs.Count - 1) / numPerPage + 1, HasNextPage(songs) ? pageIndex + 2 : 1)), labelStyle);
 	}
 
 	void OnDestroy()

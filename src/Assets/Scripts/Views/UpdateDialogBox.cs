@@ -51,7 +51,7 @@ public class UpdateDialogBox : MonoBehaviour
 		}
 		GUI.DrawTexture(screen.CanvasRect(0f, 0f, bgRect.width, bgRect.height), background);
 		textStyle.fontSize = screen.FontSize(48);
-		GUI.Label(screen.CanvasRect(0f, 60f, bgRect.width, 120f), "发现新版本！\nA new version is available!", textStyle);
+		GUI.Label(screen.CanvasRect(0f, 60f, bgRect.width, 120f), EarlyLearningHelper.IsLatestVersion ? "已是最新版本！\nThis is the latest version!" : "发现新版本！\nA new version is available!", textStyle);
 		GUI.Label(screen.CanvasRect(0f, 220f, bgRect.width, 180f), string.Format("当前版本 Current version: {0}\n最新版本 Latest version: {1}",
 			ConfigHelper.MajorVersion, EarlyLearningHelper.Basics.LatestVersion), textStyle);
 

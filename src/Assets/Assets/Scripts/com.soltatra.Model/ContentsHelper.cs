@@ -52,7 +52,7 @@ namespace com.SoltaTra.Model
 				}
 			}
 			
-			cartoons = EarlyLearningHelper.Cartoons==null?new List<Chapter>():EarlyLearningHelper.Cartoons;
+			cartoons = EarlyLearningHelper.Cartoons==null?new List<Chapter>():new List<Chapter>(EarlyLearningHelper.Cartoons);
 	       
 			cartoons.Add(new Chapter{
 					Id = 0,
