@@ -197,19 +197,18 @@ public class ChapterView : MonoBehaviour
 
 		if (showSettingBar)
 		{
+			//as the remote's hotspots 3, 4 and 5
 			if (GUI.Button(screen.CanvasRect(286f, 12f, 128f, 128f), string.Empty, homeStyle))
 			{
-				homeView.Home();
+				RemoteControl_OnSelect(3);
 			}
 			if (GUI.Button(screen.CanvasRect(424f, 12f, 128f, 128f), string.Empty, updateStyle))
 			{
-				showSettingBar = false;
-				homeView.Update();
+				RemoteControl_OnSelect(4);
 			}
 			if (GUI.Button(screen.CanvasRect(562f, 12f, 128f, 128f), string.Empty, feedbackStyle))
 			{
-				showSettingBar = false;
-				homeView.Feedback();
+				RemoteControl_OnSelect(5);
 			}
 		}
 
