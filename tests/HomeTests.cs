@@ -85,7 +85,13 @@ public class HomeTests
 	public void MusicPlayerPagesPlaysCachesAndSearches()
 	{
 		using var run = new GameRun();
-		run.Do("wait 1", "click 1194 978", "click 195 1441", "wait 0.5", "click 1900 76", "wait 1");
+		run.Do("wait 1", "click 1194 978", "click 195 1441", "wait 0.5");
+		// a category whose query failed is asked again from its tab
+		run.Server.Stop();
+		run.Do("click 1900 76", "wait 1");
+		Assert.Contains("没有歌曲 No songs", run.Show());
+		run.Server.Start();
+		run.Do("click 375 85", "wait 1");
 		string screen = run.Show();
 		Assert.Contains("button 224,190,780,125 小星星", screen);
 		Assert.Contains("button 1044,1205,780,125 采蘑菇的小姑娘", screen);

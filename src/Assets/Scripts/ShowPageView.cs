@@ -230,6 +230,7 @@ public class ShowPageView : MonoBehaviour
 	{
 		currentItemID = index;
 		pinyinFontSize = 125;
+		pinyinStyle.fontSize = screen.FontSizeNonScale (pinyinFontSize);
 		Vector2 pinyinSize = pinyinStyle.CalcSize (new GUIContent (items [currentItemID].Pinyin));
 		while (pinyinRect.x + pinyinSize.x > Screen.width) {
 			pinyinFontSize -= 5;
@@ -237,6 +238,7 @@ public class ShowPageView : MonoBehaviour
 			pinyinSize = pinyinStyle.CalcSize (new GUIContent (items [currentItemID].Pinyin));
 		}
 		englishFontSize = 112;
+		englishStyle.fontSize = screen.FontSizeNonScale (englishFontSize);
 		Vector2 englishSize = englishStyle.CalcSize (new GUIContent (items [currentItemID].English));
 		while (englishRect.x + englishSize.x > Screen.width) {
 			englishFontSize -= 5;
@@ -440,7 +442,7 @@ public class ShowPageView : MonoBehaviour
 			
 			Behaviour behaviour = this;
 			behaviour.enabled = false;
-			if (!ConfigHelper.Clicks.Contains("_" + game.Id))
+			if (!(ConfigHelper.Clicks + "_").Contains("_" + game.Id + "_"))
 			{
 				ConfigHelper.Clicks += "_" + game.Id;
 			}	

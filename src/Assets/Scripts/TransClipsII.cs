@@ -140,7 +140,7 @@ public class TransClipsII
     /// </summary>
     public void SwitchToBack()
     {
-        (transClips[currentIndex] as _WordCardClips).SwitchToBack();
+        (transClips[currentIndex] as _WordCardClips)?.SwitchToBack();
     }
 
     /// <summary>

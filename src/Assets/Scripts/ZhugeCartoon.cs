@@ -62,6 +62,8 @@ public class ZhugeCartoon : MonoBehaviour
     private void StartNormalActions()
     {
         speakIndex = 0;
+        StopCoroutine(CartoonActions.IFlight.ToString());
+        StopCoroutine(CartoonActions.IWink.ToString());
         StartCoroutine(CartoonActions.IFlight.ToString());
         StartCoroutine(CartoonActions.IWink.ToString());
     }

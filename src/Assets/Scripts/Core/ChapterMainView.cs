@@ -379,6 +379,7 @@ public class ChapterMainView
 				if (!applyCancel)
                 {
 					SDKEvents.InfoTipsHandle("再点击一次取消下载！" + "\n" + "Click again to cancel the download!");
+					chapter.Loading = true;
 					applyCancel = true;
 					behaviour.StartCoroutine(DelayedCancel());
 				}else
@@ -426,6 +427,11 @@ public class ChapterMainView
 			ContentsHelper.UpdateChapterIds(chapters[targetIndex].Id);
             EnterShowPageView(new WebResources(e.assetBundle));
 		}
+		else
+		{
+			chapters[targetIndex].Loading = false;
+			targetIndex = -1;
+		}
 	}
 	
 	void EnterShowPageView(CHResources chapterRes)
@@ -437,7 +443,7 @@ public class ChapterMainView
             behaviour.enabled = false;
 	    }
 
-		if (!ConfigHelper.Clicks.Contains("_" + chapters[targetIndex].Id))
+		if (!(ConfigHelper.Clicks + "_").Contains("_" + chapters[targetIndex].Id + "_"))
 		{
 			ConfigHelper.Clicks += "_" + chapters[targetIndex].Id;
 		}

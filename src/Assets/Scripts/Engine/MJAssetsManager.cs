@@ -38,13 +38,13 @@ public class MJAssetsManager
 		if (!string.IsNullOrEmpty(loader.error))
 		{
 			SDKEvents.ErrorHandle(10000, "连接网络失败，请确保您的设备已连接网络！\nConnect to the network fails, make sure your device is connected to the network!");
-			yield break;
 		}
-		if (save && !cached)
+		else if (save && !cached)
 		{
 			IOHandle.Save(loader.bytes, path);
 		}
-		bundle = loader.assetBundle;
+		bundle = loader.assetBundle; // null after a failure: the listeners stop waiting
+		loader.Dispose();
 		if (isDoneEvent != null)
 		{
 			isDoneEvent(new IsDoneEventArgs { assetBundle = bundle });

@@ -76,23 +76,31 @@ public static class APIQueryHelper
 		WWW www = new WWW(url);
 		yield return www;
 		if (round >= 0 && round != musicRound)
+		{
+			www.Dispose();
 			yield break;
+		}
 		T result = null;
+		string unreadable = null;
 		if (string.IsNullOrEmpty(www.error))
 		{
 			try
 			{
 				result = typeof(T) == typeof(string) ? (T)(object)www.text : JsonMapper.ToObject<T>(www.text);
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				unreadable = e.Message;
 			}
 		}
 		int status;
-		if (result == null && !string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text) && int.TryParse(www.error.Split(' ')[0], out status))
+		if (unreadable != null)
+			SDKEvents.ErrorHandle(-1, unreadable); // an answer that isn't what was asked for
+		else if (result == null && !string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text) && int.TryParse(www.error.Split(' ')[0], out status))
 			SDKEvents.ErrorHandle(status, www.text); // the server's refusal, as it said it
 		else if (result == null)
 			SDKEvents.ErrorHandle(10000, "连接网络失败，请确保您的设备已连接网络！\nConnect to the network fails, make sure your device is connected to the network!");
+		www.Dispose();
 		callback(result);
 	}
 }

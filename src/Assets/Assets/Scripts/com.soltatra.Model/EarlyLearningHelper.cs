@@ -321,6 +321,8 @@ public class SongsHelper
                 
 				contentIsChanged = true;
 			}
+			else
+				categorys[categoryId.ToString()].HasNextPage = true;
 			if (QueryMusicFinished != null && SongsHelper.categoryId == categoryId)
 				QueryMusicFinished(categorys[categoryId.ToString()].HasNextPage);
 		});

@@ -50,6 +50,7 @@ public class StarterHelper : MonoBehaviour
 
 	void OnDestroy()
 	{
+		EventHelper.OnInitFinished -= OnInitFinished;
 		ConfigHelper.UsageTime = Time.time.ToString();
 		HistoryReportHelper.Today.Duration = duration;
 		HistoryReportHelper.Update();
