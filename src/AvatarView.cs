@@ -123,7 +123,7 @@ public class AvatarView:MonoBehaviour{
 					cutRect = r;
 				}
 			} else if(selectCenter){
-				r=new Rect(cutRect.x+delta.x,cutRect.y-delta.y,cutRect.width,cutRect.height);
+				r=new Rect(cutRect.x+delta.x,cutRect.y+delta.y,cutRect.width,cutRect.height);
 				
 				if(r.x>=textureRect.x && r.xMax<=textureRect.xMax){
 					cutRect.x = r.x;

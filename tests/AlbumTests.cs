@@ -41,10 +41,10 @@ public class AlbumTests
 		run.Do("click 1024 906", "wait 0.5");
 		Assert.Contains("label 190,35,800,100 我的相册/My album", run.Show());
 		Assert.Contains("(cancelled)", run.Do("click 191 324", "wait 0.5"));
-		run.Do("photo " + Photo(run.DataDir, 320, 240), "click 191 324", "wait 0.5", "photo " + Photo(run.DataDir, 2100, 40), "click 524 324", "wait 1");
+		run.Do("photo " + Photo(run.DataDir, 240, 320), "click 191 324", "wait 0.5", "photo " + Photo(run.DataDir, 2100, 40), "click 524 324", "wait 1");
 		string[] photos = ((IEnumerable)run.Get("AlbumsHelper.albums")).Cast<dynamic>().Single(a => a.name == "wo").photos.ToArray();
 		Assert.Equal(2, photos.Length);
-		Assert.Equal((320, 240), Size(Path.Combine(album, photos[0])));
+		Assert.Equal((240, 320), Size(Path.Combine(album, photos[0])));
 		Assert.Equal((2048, 39), Size(Path.Combine(album, photos[1])));
 		Assert.All(photos, p => Assert.Equal((256, 256), Size(Path.Combine(album, p + "_thumb"))));
 		string screen = run.Show();
@@ -52,7 +52,13 @@ public class AlbumTests
 		Assert.Contains($"texture 1048.57,182.4,284,284 {photos[1]}_thumb", screen);
 
 		run.Do("click 857 324", "wait 0.5");
-		Assert.Contains($"texture 704,592,640,480 {photos[0]}", run.Show());
+		Assert.Contains($"texture 784,512,480,640 {photos[0]}", run.Show());
+		// the avatar's crop box follows a drag down, then is cancelled
+		run.Do("click 1948 64", "wait 0.2");
+		Assert.Contains("label 784,592,480,480 ", run.Show());
+		run.Do("drag 1024 832 1024 892");
+		Assert.Contains("label 784,652,480,480 ", run.Show());
+		run.Do("click 1948 64", "wait 0.2");
 		run.Do("drag 1500 800 300 800", "wait 1");
 		Assert.Contains($"texture 0,812.5,2048,39 {photos[1]}", run.Show());
 		run.Do("click 1948 64", "wait 0.2", "click 1728 64", "wait 0.5");

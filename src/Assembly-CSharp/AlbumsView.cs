@@ -318,6 +318,7 @@ public class AlbumsView : MonoBehaviour {
 		if(subView != null) {			
 			subView.AddThumb (newAlbumRes);
 		}
+		InitChapterSubView();
 		AlbumsHelper.Update();
 		processing = false;
 	}

@@ -46,7 +46,7 @@ public class FamilyAlbum : MonoBehaviour, IGame
 	private Rect nextRect;
 
 	// 界面引导
-	private static bool showTips = false;
+	private static bool showTips = true;
 
 	private Texture bottomTex;
 	private Texture fatherTex;
