@@ -168,6 +168,13 @@ public class GameTests
 		Assert.Contains("texture 1120,810,128,128 90", screen);
 		Assert.Equal(new[] { 90 }, ((dynamic)run.Get("FourOperationsReportHelper.fourOperationsReport"))["1"]);
 		Assert.Contains((IEnumerable<dynamic>)run.Call("com.SoltaTra.Model.ContentsHelper", "get_PuzzleGames"), g => g.Id == 2 && g.Cache);
+		// restarted by a click on the score screen, the new game is answered by the remote
+		run.Do("click 885 1019", "wait 5.5");
+		for (int i = 0; i < 10; i++)
+		{
+			Answer(run, true, true);
+		}
+		Assert.Contains("texture 1120,810,128,128 100", run.Show());
 		run.Do("click 1162 1019", "wait 0.1");
 		Assert.Contains("texture 1065,386,700,700 game2", run.Show());
 	}

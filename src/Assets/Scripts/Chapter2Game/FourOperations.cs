@@ -492,6 +492,13 @@ public class FourOperations : MonoBehaviour,IGame {
 
 		StopCoroutine ("HitOrMissed");
 
+		if (times == 10)
+		{
+			remoteControl[6] = remoteControl[7] = remoteControl[8] = true;
+			remoteControl[9] = remoteControl[10] = false;
+			remoteControl.SetIndex(1, 1);
+		}
+
 		times = 0;
 		score = 0;
 
