@@ -197,6 +197,13 @@ public class GameTests
 		Assert.Equal(new[] { "Puzzle", "FourOperations", "FamilyAlbum", "Puzzle" }, games);
 		run.Do("click 109 84", "wait 0.1");
 		Assert.Contains("button 15,1361,360,160 startgame", run.Show());
+
+		// a build that runs three of the games: the last page holds one, and the remote's second place there takes nothing
+		using var odd = new GameRun(sharedServer: run.Server);
+		odd.Set("com.SoltaTra.Model.ConfigHelper", "Games", new List<string> { "BeatHamster", "Puzzle", "FourOperations" });
+		string log = odd.Do("wait 1", "click 1194 978", "click 195 1441", "wait 0.5", "click 1912 764", "wait 1", "key RightArrow", "key Return", "wait 0.5");
+		Assert.DoesNotContain("Exception", log);
+		Assert.Contains("texture 282,386,700,700 game4", odd.Show());
 	}
 
 	[Theory]

@@ -78,7 +78,9 @@ public class GameView : MonoBehaviour {
 			GetGameRes(games[currentPage * this.numPerPage]);
 			break;
 		case 6://游戏2
-			GetGameRes(games[currentPage * this.numPerPage + 1]);
+			if(currentPage * this.numPerPage + 1 < games.Count) {
+				GetGameRes(games[currentPage * this.numPerPage + 1]);
+			}
 			break;
 		default:
 			break;
