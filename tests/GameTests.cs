@@ -100,8 +100,9 @@ public class GameTests
 			run.Do($"drag {at} {place}");
 		}
 		Assert.Equal(pieces.Select(p => p.place), Pieces(run).Select(p => p.at));
-		run.Do("wait 2.5");
+		run.Do("click 1876 1436", "wait 2.5"); // a skip while the success is being counted takes no round
 		Assert.Single(Regex.Matches(run.Show(), "xingxing"));
+		Assert.Single(Regex.Matches(run.Show(), ",212,70,70 "));
 		run.Do("wait 4");
 		pieces = Pieces(run);
 		run.Do($"drag {pieces[0].at} {pieces[1].place}", $"drag {pieces[2].at} {pieces[1].place}", "wait 1.5");

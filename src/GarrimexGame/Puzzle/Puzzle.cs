@@ -66,6 +66,7 @@ public class Puzzle : MonoBehaviour, IGame
 	
 	Texture[] sonicTexs;
 	bool isOpenMusic;
+	bool matched;
 	
 	System.Collections.IEnumerator Start ()
 	{
@@ -113,6 +114,7 @@ public class Puzzle : MonoBehaviour, IGame
 	
 	void MatchSuccess ()
 	{
+		matched = true;
 		StartCoroutine(HitOrMissed(true, true));
 	}
 	
@@ -369,7 +371,7 @@ public class Puzzle : MonoBehaviour, IGame
 			Destroy(gameObject);
 		}
 		
-		if(GUI.Button(screen.CanvasRect(screen.Width - 300, screen.Height - 164, 256, 128), string.Empty, skipStyle) && times < 10)
+		if(GUI.Button(screen.CanvasRect(screen.Width - 300, screen.Height - 164, 256, 128), string.Empty, skipStyle) && times < 10 && !matched)
 		{
 			SoundPlayer.Player.Click();
 			StartCoroutine(HitOrMissed(false));
@@ -464,6 +466,7 @@ public class Puzzle : MonoBehaviour, IGame
 		}
 
 		times ++;
+		matched = false;
 		
 		if(times == 10)
 		{
