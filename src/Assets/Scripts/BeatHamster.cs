@@ -450,6 +450,9 @@ public class BeatHamster : MonoBehaviour,IGame
 		IntentColorAnima (false);
 
 		//隐藏
+		if (hamsters == null) {
+			yield break;
+		}
 		for (int i = 0; i < hamsters.Length; i++) {
 			if (hamsters [i].name == "intent" + intentId) {
 				HitOrMissed (hamsters [i], isHit);
@@ -532,6 +535,9 @@ public class BeatHamster : MonoBehaviour,IGame
 
 	private IEnumerator YieldCreateHamsters (bool hit)
 	{
+		if (!animaHide) {
+			yield break;
+		}
 		if (hit) {
 			score++;
 			SoundPlayer.Player.PlayOneShot (resources.GetObject<AudioClip> ("Sound/星星"), false);
