@@ -249,6 +249,9 @@ public class BeatHamster : MonoBehaviour,IGame
 		int temp = 0;
 		while (randomIds.Count < 3) {
 			temp = remainingIds [Random.Range (0, remainingIds.Count)];
+			if (randomIds.Contains (items [temp].ID) && items.Count >= 3) {
+				continue;
+			}
 			randomIds.Add (items [temp].ID);
 			remainingIds.Remove (temp);
 			if (remainingIds.Count == 0) {
