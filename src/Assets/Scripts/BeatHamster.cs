@@ -618,6 +618,14 @@ public class BeatHamster : MonoBehaviour,IGame
 	private IEnumerator Reset ()
 	{
 		StopCoroutine ("CreateHamsters");
+		if (times == 10) {
+			remoteControl [6] = true;
+			remoteControl [7] = true;
+			remoteControl [8] = true;
+			remoteControl [9] = false;
+			remoteControl [10] = false;
+			remoteControl.SetIndex (1, 1);
+		}
 		if (hamsters != null) {
 			for (int i = 0; i < hamsters.Length; i++) {
 				Destroy (hamsters [i]);
