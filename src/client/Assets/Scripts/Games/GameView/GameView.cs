@@ -186,6 +186,11 @@ public class GameView : MonoBehaviour {
 	}
 	private void GetGameRes(com.SoltaTra.Model.Game game) {
 		if(game.Locked) {	//the remote reaches locked games too: they open their purchase, as a click does
+			if(targetIndex >= 0) {
+				games[targetIndex].Loading = false;
+				assetManager.DisposeAssets();
+				targetIndex = -1;
+			}
 			gameObject.AddComponent<PurchaseGameView>().Game = game;
 			return;
 		}
