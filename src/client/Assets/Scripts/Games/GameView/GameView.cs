@@ -227,6 +227,9 @@ public class GameView : MonoBehaviour {
 			games[targetIndex].Cache = true;
 			ContentsHelper.UpdateGameIds(games[targetIndex].Id);
 			this.EnterGamePageView(new WebResources(e.assetBundle));
+		}else {
+			games[targetIndex].Loading = false;
+			targetIndex = -1;
 		}
 	}
 	private void EnterGamePageView(CHResources gameRes){
