@@ -440,7 +440,7 @@ public class ShowPageView : MonoBehaviour
 			
 			Behaviour behaviour = this;
 			behaviour.enabled = false;
-			if (!ConfigHelper.Clicks.Contains("_" + game.Id))
+			if (!(ConfigHelper.Clicks + "_").Contains("_" + game.Id + "_"))
 			{
 				ConfigHelper.Clicks += "_" + game.Id;
 			}	

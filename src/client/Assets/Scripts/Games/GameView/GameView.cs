@@ -233,7 +233,7 @@ public class GameView : MonoBehaviour {
 		}
 	}
 	private void EnterGamePageView(CHResources gameRes){
-		if(!ConfigHelper.Clicks.Contains("_"+games[targetIndex].Id)) {
+		if(!(ConfigHelper.Clicks+"_").Contains("_"+games[targetIndex].Id+"_")) {
 			ConfigHelper.Clicks = ConfigHelper.Clicks + "_"+games[targetIndex].Id;
 		}
 		games[targetIndex].Loading = false;
