@@ -314,6 +314,9 @@ public class GameView : MonoBehaviour {
 	void OnDisable() {
 		Destroy(bubbleController);
 	}
+	void OnDestroy() {
+		gameSubViewList.ForEach(m => m.Destroy());
+	}
 	void OnEnable() {
 		assetManager.DisposeAssets();
 		bubbleController = new GameObject("BubbleController", typeof(BubbleFishController));
