@@ -100,8 +100,9 @@ public class GameTests
 			run.Do($"drag {at} {place}");
 		}
 		Assert.Equal(pieces.Select(p => p.place), Pieces(run).Select(p => p.at));
-		run.Do("wait 2.5");
+		run.Do("click 1876 1436", "wait 2.5"); // a skip while the success is being counted takes no round
 		Assert.Single(Regex.Matches(run.Show(), "xingxing"));
+		Assert.Single(Regex.Matches(run.Show(), ",212,70,70 "));
 		run.Do("wait 4");
 		pieces = Pieces(run);
 		run.Do($"drag {pieces[0].at} {pieces[1].place}", $"drag {pieces[2].at} {pieces[1].place}", "wait 1.5");
@@ -168,6 +169,13 @@ public class GameTests
 		Assert.Contains("texture 1120,810,128,128 90", screen);
 		Assert.Equal(new[] { 90 }, ((dynamic)run.Get("FourOperationsReportHelper.fourOperationsReport"))["1"]);
 		Assert.Contains((IEnumerable<dynamic>)run.Call("com.SoltaTra.Model.ContentsHelper", "get_PuzzleGames"), g => g.Id == 2 && g.Cache);
+		// restarted by a click on the score screen, the new game is answered by the remote
+		run.Do("click 885 1019", "wait 5.5");
+		for (int i = 0; i < 10; i++)
+		{
+			Answer(run, true, true);
+		}
+		Assert.Contains("texture 1120,810,128,128 100", run.Show());
 		run.Do("click 1162 1019", "wait 0.1");
 		Assert.Contains("texture 1065,386,700,700 game2", run.Show());
 	}
@@ -190,6 +198,13 @@ public class GameTests
 		Assert.Equal(new[] { "Puzzle", "FourOperations", "FamilyAlbum", "Puzzle" }, games);
 		run.Do("click 109 84", "wait 0.1");
 		Assert.Contains("button 15,1361,360,160 startgame", run.Show());
+
+		// a build that runs three of the games: the last page holds one, and the remote's second place there takes nothing
+		using var odd = new GameRun(sharedServer: run.Server);
+		odd.Set("com.SoltaTra.Model.ConfigHelper", "Games", new List<string> { "BeatHamster", "Puzzle", "FourOperations" });
+		string log = odd.Do("wait 1", "click 1194 978", "click 195 1441", "wait 0.5", "click 1912 764", "wait 1", "key RightArrow", "key Return", "wait 0.5");
+		Assert.DoesNotContain("Exception", log);
+		Assert.Contains("texture 282,386,700,700 game4", odd.Show());
 	}
 
 	[Theory]

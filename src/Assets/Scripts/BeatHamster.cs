@@ -249,6 +249,9 @@ public class BeatHamster : MonoBehaviour,IGame
 		int temp = 0;
 		while (randomIds.Count < 3) {
 			temp = remainingIds [Random.Range (0, remainingIds.Count)];
+			if (randomIds.Contains (items [temp].ID) && items.Count >= 3) {
+				continue;
+			}
 			randomIds.Add (items [temp].ID);
 			remainingIds.Remove (temp);
 			if (remainingIds.Count == 0) {
@@ -450,6 +453,9 @@ public class BeatHamster : MonoBehaviour,IGame
 		IntentColorAnima (false);
 
 		//隐藏
+		if (hamsters == null) {
+			yield break;
+		}
 		for (int i = 0; i < hamsters.Length; i++) {
 			if (hamsters [i].name == "intent" + intentId) {
 				HitOrMissed (hamsters [i], isHit);
@@ -532,6 +538,9 @@ public class BeatHamster : MonoBehaviour,IGame
 
 	private IEnumerator YieldCreateHamsters (bool hit)
 	{
+		if (!animaHide) {
+			yield break;
+		}
 		if (hit) {
 			score++;
 			SoundPlayer.Player.PlayOneShot (resources.GetObject<AudioClip> ("Sound/星星"), false);
@@ -609,6 +618,14 @@ public class BeatHamster : MonoBehaviour,IGame
 	private IEnumerator Reset ()
 	{
 		StopCoroutine ("CreateHamsters");
+		if (times == 10) {
+			remoteControl [6] = true;
+			remoteControl [7] = true;
+			remoteControl [8] = true;
+			remoteControl [9] = false;
+			remoteControl [10] = false;
+			remoteControl.SetIndex (1, 1);
+		}
 		if (hamsters != null) {
 			for (int i = 0; i < hamsters.Length; i++) {
 				Destroy (hamsters [i]);

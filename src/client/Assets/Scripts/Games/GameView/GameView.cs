@@ -78,7 +78,9 @@ public class GameView : MonoBehaviour {
 			GetGameRes(games[currentPage * this.numPerPage]);
 			break;
 		case 6://游戏2
-			GetGameRes(games[currentPage * this.numPerPage + 1]);
+			if(currentPage * this.numPerPage + 1 < games.Count) {
+				GetGameRes(games[currentPage * this.numPerPage + 1]);
+			}
 			break;
 		default:
 			break;
@@ -184,6 +186,11 @@ public class GameView : MonoBehaviour {
 	}
 	private void GetGameRes(com.SoltaTra.Model.Game game) {
 		if(game.Locked) {	//the remote reaches locked games too: they open their purchase, as a click does
+			if(targetIndex >= 0) {
+				games[targetIndex].Loading = false;
+				assetManager.DisposeAssets();
+				targetIndex = -1;
+			}
 			gameObject.AddComponent<PurchaseGameView>().Game = game;
 			return;
 		}
@@ -220,10 +227,13 @@ public class GameView : MonoBehaviour {
 			games[targetIndex].Cache = true;
 			ContentsHelper.UpdateGameIds(games[targetIndex].Id);
 			this.EnterGamePageView(new WebResources(e.assetBundle));
+		}else {
+			games[targetIndex].Loading = false;
+			targetIndex = -1;
 		}
 	}
 	private void EnterGamePageView(CHResources gameRes){
-		if(!ConfigHelper.Clicks.Contains("_"+games[targetIndex].Id)) {
+		if(!(ConfigHelper.Clicks+"_").Contains("_"+games[targetIndex].Id+"_")) {
 			ConfigHelper.Clicks = ConfigHelper.Clicks + "_"+games[targetIndex].Id;
 		}
 		games[targetIndex].Loading = false;
@@ -303,6 +313,9 @@ public class GameView : MonoBehaviour {
 
 	void OnDisable() {
 		Destroy(bubbleController);
+	}
+	void OnDestroy() {
+		gameSubViewList.ForEach(m => m.Destroy());
 	}
 	void OnEnable() {
 		assetManager.DisposeAssets();
