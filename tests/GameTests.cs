@@ -123,7 +123,15 @@ public class GameTests
 		run.Do("click 1966 69");
 		Assert.False((bool)run.Get("SoundPlayer.Player.musicAudio.isPlaying"));
 		Assert.Equal("0", run.Call("com.SoltaTra.Model.ConfigHelper", "get_PuzzleMusicSwitch"));
-		run.Do("click 1162 1019", "wait 0.1");
+		// a game restarted while a success is being counted keeps no star of it
+		run.Do("click 885 1019", "wait 6");
+		foreach (var (at, place) in Pieces(run))
+		{
+			run.Do($"drag {at} {place}");
+		}
+		run.Do("click 1121 76", "wait 5");
+		Assert.DoesNotContain("xingxing", run.Show());
+		run.Do("click 109 84", "wait 0.1");
 		Assert.Contains("texture 282,386,700,700 game1", run.Show());
 	}
 

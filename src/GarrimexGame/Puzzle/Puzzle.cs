@@ -443,6 +443,7 @@ public class Puzzle : MonoBehaviour, IGame
 		if(needYield)
 		{
 			yield return new WaitForSeconds(1);
+			if(!matched) yield break; // restarted meanwhile
 		}
 		
 		if(success)
@@ -463,6 +464,7 @@ public class Puzzle : MonoBehaviour, IGame
 		if(needYield)
 		{
 			yield return new WaitForSeconds(1);
+			if(!matched) yield break; // restarted meanwhile
 		}
 
 		times ++;
@@ -516,6 +518,7 @@ public class Puzzle : MonoBehaviour, IGame
 	
 	System.Collections.IEnumerator Reset ()
 	{
+		matched = false;
 		times = 0;
 		score = 0;
 		successes.Clear();
