@@ -100,7 +100,7 @@ public class GameTests
 			run.Do($"drag {at} {place}");
 		}
 		Assert.Equal(pieces.Select(p => p.place), Pieces(run).Select(p => p.at));
-		run.Do("click 1876 1436", "wait 2.5"); // a skip while the success is being counted takes no round
+		run.Do($"click {pieces[0].place}", "click 1876 1436", "wait 2.5"); // a tap or a skip while the success is being counted takes no round
 		Assert.Single(Regex.Matches(run.Show(), "xingxing"));
 		Assert.Single(Regex.Matches(run.Show(), ",212,70,70 "));
 		run.Do("wait 4");

@@ -114,6 +114,7 @@ public class Puzzle : MonoBehaviour, IGame
 	
 	void MatchSuccess ()
 	{
+		if(matched) return; // a piece tapped again while the success is being counted
 		matched = true;
 		StartCoroutine(HitOrMissed(true, true));
 	}
