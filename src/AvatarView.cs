@@ -173,7 +173,7 @@ public class AvatarView:MonoBehaviour{
 		{
 			SoundPlayer.Player.Click ();
 
-			((PictureView)gameObject.GetComponent<PictureView>()).enabled = true;
+			gameObject.GetComponent<PictureView>().enabled = true;
 			Destroy(this);
 		}
 		
@@ -194,7 +194,7 @@ public class AvatarView:MonoBehaviour{
 			album.frontCover = photoname;
 			AlbumsHelper.FrontCoverChanged(album);
 			AlbumsHelper.Update();
-			((PictureView)gameObject.GetComponent<PictureView>()).enabled = true;
+			gameObject.GetComponent<PictureView>().enabled = true;
 			Destroy(this);
 		}
 		
@@ -206,7 +206,7 @@ public class AvatarView:MonoBehaviour{
 			album.frontCover = string.Empty;
 			AlbumsHelper.FrontCoverChanged(album);
 			AlbumsHelper.Update();
-			((PictureView)gameObject.GetComponent<PictureView>()).enabled = true;
+			gameObject.GetComponent<PictureView>().enabled = true;
 			Destroy(this);
 		}
 		

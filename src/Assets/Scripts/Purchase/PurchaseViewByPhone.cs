@@ -162,7 +162,7 @@ public class PurchaseViewByPhone : MonoBehaviour
 	}
 	public void OnGUI()
 	{
-		GUI.DrawTexture(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), this.bottom);
+		GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), this.bottom);
 		if (this.screen == null)
 		{
 			return;
@@ -174,7 +174,7 @@ public class PurchaseViewByPhone : MonoBehaviour
 		this.verifyCodeField.fontSize = this.screen.FontSize(35);
 		this.integralStyle.fontSize = this.screen.FontSize(40);
 		this.remainingTimeStyle.fontSize = this.screen.FontSize(40);
-		this.bgRect = new Rect(((float)this.screen.Width - 1330f) / 2f, ((float)this.screen.Height - 1039f) / 2f, 1330f, 1039f);
+		this.bgRect = new Rect((this.screen.Width - 1330f) / 2f, (this.screen.Height - 1039f) / 2f, 1330f, 1039f);
 		GUI.ModalWindow(101, this.screen.CanvasRect(this.bgRect), delegate(int windowID)
 		{
 			GUI.DrawTexture(this.screen.CanvasRect(0f, 0f, this.bgRect.width, this.bgRect.height), this.background);
@@ -271,7 +271,7 @@ public class PurchaseViewByPhone : MonoBehaviour
 				this.pageScroller.OnDraw(this.groupRect);
 				for (int i = 0; i < this.pageCount; i++)
 				{
-					this.dotsRect[i] = this.screen.CanvasRect((this.bgRect.width - (float)(80 * this.dotsRect.Length)) / 2f + (float)(i * 80) + 32f, this.bgRect.height - 200f, 64f, 64f);
+					this.dotsRect[i] = this.screen.CanvasRect((this.bgRect.width - 80 * this.dotsRect.Length) / 2f + i * 80 + 32f, this.bgRect.height - 200f, 64f, 64f);
 					GUI.DrawTexture(this.dotsRect[i], (i == this.currentPage) ? this.dotTexture[1] : this.dotTexture[0]);
 				}
 				this.previousRect = this.screen.CanvasRect(50f, 480f, 100f, 100f);

@@ -50,7 +50,7 @@ public class ShowPageNav : MonoBehaviour
 		{
 			if (this.screen.CanvasRect(this.itemsRect[i]).Contains(Event.current.mousePosition))
 			{
-				base.gameObject.GetComponent<ShowPageView>().Switch(i);
+				gameObject.GetComponent<ShowPageView>().Switch(i);
 				UnityEngine.Object.Destroy(this);
 				break;
 			}
@@ -65,18 +65,18 @@ public class ShowPageNav : MonoBehaviour
 		this.itemsTex = new Texture[this.items.Count];
 		for (int i = 0; i < this.items.Count; i++)
 		{
-			this.itemsBgRect[i] = new Rect((float)(440 * i), 0f, 400f, 392f);
-			this.itemsIndexRect[i] = new Rect((float)(440 * i), 395f, 400f, 64f);
-			this.itemsRect[i] = new Rect((float)(440 * i + 35), 35f, 330f, 330f);
+			this.itemsBgRect[i] = new Rect(440 * i, 0f, 400f, 392f);
+			this.itemsIndexRect[i] = new Rect(440 * i, 395f, 400f, 64f);
+			this.itemsRect[i] = new Rect(440 * i + 35, 35f, 330f, 330f);
 			this.itemsTex[i] = chapterRes.GetTexture("picture/" + this.items[i].ID);
 		}
-		this.itemsGroup = this.screen.CanvasRect(150f, ((float)this.screen.Height - 428f) / 2f, (float)this.screen.Width - 300f, 463f);
-		this.subgroundPosition = this.screen.CanvasRect(0f, 0f, (float)(440 * this.items.Count), 463f);
+		this.itemsGroup = this.screen.CanvasRect(150f, (this.screen.Height - 428f) / 2f, this.screen.Width - 300f, 463f);
+		this.subgroundPosition = this.screen.CanvasRect(0f, 0f, 440 * this.items.Count, 463f);
 		this.myscroller = new Scroller();
-		this.myscroller.ReInit(this.subgroundPosition.width, this.itemsGroup.width, this.itemsGroup, this.itemsGroup.width / (float)Screen.width, ORIENTATION.HORIZONTAL);
-		this.myscroller.ScrollListTo_Smooth((float)index * 1f / (float)(this.items.Count - 1), 1f, EaseType.easeInOutQuint);
+		this.myscroller.ReInit(this.subgroundPosition.width, this.itemsGroup.width, this.itemsGroup, this.itemsGroup.width / Screen.width, ORIENTATION.HORIZONTAL);
+		this.myscroller.ScrollListTo_Smooth(index * 1f / (this.items.Count - 1), 1f, EaseType.easeInOutQuint);
 		this.myscroller.ResponseArea = this.itemsGroup;
-		this.myscroller.VisibleFactor = this.itemsGroup.width / (float)Screen.width;
+		this.myscroller.VisibleFactor = this.itemsGroup.width / Screen.width;
 	}
 	private void CalcScreen()
 	{
@@ -87,21 +87,21 @@ public class ShowPageNav : MonoBehaviour
 	{
 		GUI.depth = 5;
 		this.CalcScreen();
-		GUI.DrawTexture(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), this.backgroundTex);
-		GUI.DrawTexture(this.screen.CanvasRect(0f, ((float)this.screen.Height - 498f) / 2f, (float)this.screen.Width, 498f), this.underlayTex);
-		if (GUI.Button(this.screen.CanvasRect(6f, ((float)this.screen.Height - 128f) / 2f, 128f, 128f), string.Empty, this.previousStyle) || (Event.current.type == EventType.ScrollWheel && Event.current.delta.y < 0f))
+		GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), this.backgroundTex);
+		GUI.DrawTexture(this.screen.CanvasRect(0f, (this.screen.Height - 498f) / 2f, this.screen.Width, 498f), this.underlayTex);
+		if (GUI.Button(this.screen.CanvasRect(6f, (this.screen.Height - 128f) / 2f, 128f, 128f), string.Empty, this.previousStyle) || (Event.current.type == EventType.ScrollWheel && Event.current.delta.y < 0f))
 		{
 			this.myscroller.ScrollListTo_Smooth((this.myscroller.Position - this.itemsGroup.width / this.subgroundPosition.width >= 0f) ? (this.myscroller.Position - this.itemsGroup.width / this.subgroundPosition.width) : 0f, 0.001f, EaseType.easeOutExpo);
 		}
-		if (GUI.Button(this.screen.CanvasRect((float)this.screen.Width - 134f, ((float)this.screen.Height - 128f) / 2f, 128f, 128f), string.Empty, this.nextStyle) || (Event.current.type == EventType.ScrollWheel && Event.current.delta.y > 0f))
+		if (GUI.Button(this.screen.CanvasRect(this.screen.Width - 134f, (this.screen.Height - 128f) / 2f, 128f, 128f), string.Empty, this.nextStyle) || (Event.current.type == EventType.ScrollWheel && Event.current.delta.y > 0f))
 		{
 			this.myscroller.ScrollListTo_Smooth((this.myscroller.Position + this.itemsGroup.width / this.subgroundPosition.width <= 1f) ? (this.myscroller.Position + this.itemsGroup.width / this.subgroundPosition.width) : 1f, 0.001f, EaseType.easeOutExpo);
 		}
-		this.myscroller.ReInit(this.subgroundPosition.width, this.itemsGroup.width, this.itemsGroup, this.itemsGroup.width / (float)Screen.width, ORIENTATION.HORIZONTAL);
-		this.itemsGroup = this.screen.CanvasRect(150f, ((float)this.screen.Height - 428f) / 2f, (float)this.screen.Width - 300f, 463f);
-		this.subgroundPosition = this.screen.CanvasRect(0f, 0f, (float)(440 * this.items.Count - 40), 463f);
+		this.myscroller.ReInit(this.subgroundPosition.width, this.itemsGroup.width, this.itemsGroup, this.itemsGroup.width / Screen.width, ORIENTATION.HORIZONTAL);
+		this.itemsGroup = this.screen.CanvasRect(150f, (this.screen.Height - 428f) / 2f, this.screen.Width - 300f, 463f);
+		this.subgroundPosition = this.screen.CanvasRect(0f, 0f, 440 * this.items.Count - 40, 463f);
 		this.subgroundPosition.x = (this.myscroller.ContentExtents - this.myscroller.ViewableArea) * -this.myscroller.Position;
-		if (Event.current.type == EventType.MouseUp && !this.screen.CanvasRect(0f, ((float)this.screen.Height - 498f) / 2f, (float)this.screen.Width, 498f).Contains(Event.current.mousePosition))
+		if (Event.current.type == EventType.MouseUp && !this.screen.CanvasRect(0f, (this.screen.Height - 498f) / 2f, this.screen.Width, 498f).Contains(Event.current.mousePosition))
 		{
 			Event.current.Use();
 			UnityEngine.Object.Destroy(this);
