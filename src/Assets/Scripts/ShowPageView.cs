@@ -440,8 +440,7 @@ public class ShowPageView : MonoBehaviour
 			
 			(obj.GetComponent("BeatHamster") as IGame).InitChapterInfo(chapterId, chapterRes, new LocalResources("Contents/Games/BeatHamster"));
 			
-			Behaviour behaviour = this;
-			behaviour.enabled = false;
+			enabled = false;
 			if (!(ConfigHelper.Clicks + "_").Contains("_" + game.Id + "_"))
 			{
 				ConfigHelper.Clicks += "_" + game.Id;
@@ -545,9 +544,9 @@ public class ShowPageView : MonoBehaviour
         }
 
 		ChapterReport chapter = ChapterReportHelper.Find (chapterId);
-		float proval = StarterHelper.Duration - responseTime;
-		chapter.Duration += proval;
-		HistoryReportHelper.Today.AddChapterHistory (chapterId, proval);
+		float duration = StarterHelper.Duration - responseTime;
+		chapter.Duration += duration;
+		HistoryReportHelper.Today.AddChapterHistory (chapterId, duration);
 		ChapterReportHelper.Update ();
 
 	}
@@ -564,10 +563,10 @@ public class ShowPageView : MonoBehaviour
 	{
 		if (pause) {
 			ChapterReport chapter = ChapterReportHelper.Find (chapterId);
-			float proval = StarterHelper.Duration - responseTime;
-			chapter.Duration += proval;
+			float duration = StarterHelper.Duration - responseTime;
+			chapter.Duration += duration;
 			responseTime = StarterHelper.Duration;
-			HistoryReportHelper.Today.AddChapterHistory (chapterId, proval);
+			HistoryReportHelper.Today.AddChapterHistory (chapterId, duration);
 			ChapterReportHelper.Update ();
 		}
 	}

@@ -110,7 +110,7 @@ public class FourOperations : MonoBehaviour,IGame {
                 break;
 
             case 2:
-                if ((readygoTex == null))
+                if (readygoTex == null)
                 {
                     SoundPlayer.Player.Click();
 
@@ -120,7 +120,7 @@ public class FourOperations : MonoBehaviour,IGame {
 
                 break;
             case 3:
-                if ((readygoTex == null))
+                if (readygoTex == null)
                 {
                     SoundPlayer.Player.Click();
 
@@ -130,7 +130,7 @@ public class FourOperations : MonoBehaviour,IGame {
 
                 break;
             case 4:
-                if ((readygoTex == null))
+                if (readygoTex == null)
                 {
                     SoundPlayer.Player.Click();
 
@@ -140,7 +140,7 @@ public class FourOperations : MonoBehaviour,IGame {
 
                 break;
             case 5:
-                if ((readygoTex == null))
+                if (readygoTex == null)
                 {
                     SoundPlayer.Player.Click();
 

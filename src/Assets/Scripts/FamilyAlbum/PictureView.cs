@@ -68,11 +68,11 @@ public class PictureView : MonoBehaviour
 	{
 		if(!string.IsNullOrEmpty(album.frontCover))
 		{
-			string path = string.Format("{0}{1}/{2}_thumb", CHPath.PersistentDataFilePath, Md5Hash.GetMd5Hash(album.name), (album.frontCover));
+			string path = string.Format("{0}{1}/{2}_thumb", CHPath.PersistentDataFilePath, Md5Hash.GetMd5Hash(album.name), album.frontCover);
 			
 			if(IOHandle.Exists(path))
 			{
-				avatarTex = textureLoader[string.Concat("file://", path), t => {avatarTex = t;}, Priority.Normal];
+				avatarTex = textureLoader["file://" + path, t => {avatarTex = t;}, Priority.Normal];
 			}
 		}
 		else

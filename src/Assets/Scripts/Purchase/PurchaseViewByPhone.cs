@@ -115,13 +115,11 @@ public class PurchaseViewByPhone : MonoBehaviour
 		}
 		this.chapterSubViewList.Sort(delegate(PurchaseSubView x, PurchaseSubView y)
 		{
-			int pageIndex2 = x.PageIndex;
-			int pageIndex3 = y.PageIndex;
-			if (pageIndex2 > pageIndex3)
+			if (x.PageIndex > y.PageIndex)
 			{
 				return 1;
 			}
-			if (pageIndex2 < pageIndex3)
+			if (x.PageIndex < y.PageIndex)
 			{
 				return -1;
 			}
@@ -217,15 +215,11 @@ public class PurchaseViewByPhone : MonoBehaviour
 			if (GUI.Button(this.screen.CanvasRect(995f, this.bgRect.height - 112f, 148f, 68f), string.Empty, this.submitStyle))
 			{
 				string text = string.Empty;
-				using (List<Chapter>.Enumerator enumerator = ContentsHelper.LockedChapters.GetEnumerator())
+				foreach (Chapter chapter in ContentsHelper.LockedChapters)
 				{
-					while (enumerator.MoveNext())
+					if (chapter.Selected)
 					{
-						Chapter current = enumerator.Current;
-						if (current.Selected)
-						{
-							text = text + "_" + current.Id;
-						}
+						text = text + "_" + chapter.Id;
 					}
 				}
 				text = text.Trim(new char[]
@@ -252,9 +246,9 @@ public class PurchaseViewByPhone : MonoBehaviour
 					if (result != null)
 					{
 						SDKEvents.InfoTipsHandle(string.Format("您已成功购买了{0}个单元内容！", result.Count));
-						foreach (Chapter current2 in ContentsHelper.LockedChapters)
+						foreach (Chapter chapter in ContentsHelper.LockedChapters)
 						{
-							current2.Selected = false;
+							chapter.Selected = false;
 						}
 						ContentsHelper.UnLockChapters(result);
 						UnityEngine.Object.Destroy(this);

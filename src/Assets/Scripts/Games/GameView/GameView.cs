@@ -109,7 +109,7 @@ public class GameView : MonoBehaviour {
 		pageScroller = new PageScroller(ORIENTATION.HORIZONTAL, pageCount);
 		pageScroller.OnViewPage += new System.Action(this.OnViewPage);
 		pageScroller.OnFinishSwitch += new System.Action<int>(this.OnFinishSwitch);
-		pageScroller.OnClick += (OnClick);
+		pageScroller.OnClick += OnClick;
 		
 		gameSubViewList = new List<GameSubView>(3);	
 		InitGameSubView();
