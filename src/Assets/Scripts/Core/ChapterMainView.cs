@@ -403,7 +403,7 @@ public class ChapterMainView
         {
             chapter.Loading = true;
 			behaviour.StartCoroutine(assetManager.DownLoadAsset(chapter.Path, true, true));
-			int line = targetIndex%6;
+			int line = targetIndex%numPerPage;
 			lightBulbPositon = screen.CanvasRectNonScale(195 + 430*(line%3) + 1400 * currentPage, 130 + 420*(line/3), 150, 150);
 		}else
         {

@@ -34,12 +34,12 @@ namespace com.SoltaTra.Model
 			}
 			else
 			{
-				var chapte = chapters.Find(m=>m.Name=="水果乐园");
-				if(chapte != null)
+				var chapter = chapters.Find(m=>m.Name=="水果乐园");
+				if(chapter != null)
 				{
-					chapte.Thumb = "Contents/Chapters/1";
-					chapte.Path = "Contents/Chapters/1";
-					chapte.Cache = true;
+					chapter.Thumb = "Contents/Chapters/1";
+					chapter.Path = "Contents/Chapters/1";
+					chapter.Cache = true;
 				}
 			}
 			
