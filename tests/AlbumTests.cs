@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Job 15: the family album.
+// The family album.
 [Collection("Host")]
 public class AlbumTests
 {

@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-// Jobs 3, 4, 5 and 20: the flash cards (local, downloaded, word cards) and the cartoon guide on them.
+// The flash cards (local, downloaded, word cards) and the cartoon guide on them.
 public class FlashCardTests
 {
 	const string Voice = "SoundPlayer.player.soundAudio.clip";

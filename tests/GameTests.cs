@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 11-14: BeatHamster, the game list, Puzzle, FourOperations.
+// BeatHamster, the game list, Puzzle, FourOperations.
 public class GameTests
 {
 	// A field (private too) of a game object in a run's context.

@@ -2,7 +2,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// Job 16: the home buttons; job 17: the music player.
+// The home buttons and the music player.
 public class HomeTests
 {
 	[Fact]

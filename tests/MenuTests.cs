@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 2: the main menu's tabs, pages, swipe and remote; job 6: a cartoon.
+// The main menu's tabs, pages, swipe and remote, and a cartoon.
 public class MenuTests
 {
 	const string Page1 = "texture 976,1195,64,64 dotSelect", Page2 = "texture 1056,1195,64,64 dotSelect";

@@ -4,7 +4,7 @@ using System.Net.Http;
 using System.Text.Json.Nodes;
 using Xunit;
 
-// Jobs 7-10: buying chapters and games with points or by phone, getting points.
+// Buying chapters and games with points or by phone, getting points.
 public class PurchaseTests
 {
 	const string Later = "click 1194 978", Chapter3 = "click 1454 560", Submit = "click 884 1212", Recharge = "click 1551 334";
@@ -23,7 +23,7 @@ public class PurchaseTests
 		return (int)run.Get("EarlyLearningHelper.Basics.Points");
 	}
 
-	// Job 7: tapping a locked chapter opens PurchaseChapterView with it selected.
+	// Tapping a locked chapter opens PurchaseChapterView with it selected.
 	[Fact]
 	public void LockedChaptersAreBoughtWithPoints()
 	{
@@ -73,7 +73,7 @@ public class PurchaseTests
 		Assert.Equal(1, ServerAuth(run, "Chapters", 3));
 	}
 
-	// Job 8: the locked game "动物拼图" on the game list's second page, bought for 50 points, or refused
+	// The locked game "动物拼图" on the game list's second page, bought for 50 points, or refused
 	// after a chapter bought first has left 20.
 	[Theory]
 	[InlineData(false, "您已成功购买了 动物拼图 游戏！", 0)]
@@ -99,7 +99,7 @@ public class PurchaseTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
-	// Job 9: PurchaseViewByPhone, added to the scene by the Player: an SMS code instead of points.
+	// PurchaseViewByPhone, added to the scene by the Player: an SMS code instead of points.
 	[Fact]
 	public void ChaptersAreBoughtByPhone()
 	{
@@ -127,7 +127,7 @@ public class PurchaseTests
 		Assert.Equal(50, run.Server.Points);
 	}
 
-	// Job 10: the recharge button's dialog: the offers wall, and points from the App Store,
+	// The recharge button's dialog: the offers wall, and points from the App Store,
 	// which fails unless the test itself sets the stand-in to paid.
 	[Theory]
 	[InlineData(false, "交易失败！", 50)]

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules jobs 1-6 rest on, called in the default load context ("Host": tests that drive the engine there run one at a time).
+// The rules that the start, the menu, the flash cards and the cartoons rest on, called in the default load context ("Host": tests that drive the engine there run one at a time).
 [Collection("Host")]
 public class RuleTests
 {

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 1: the start.
+// The start.
 public class StartTests
 {
 	[Fact]

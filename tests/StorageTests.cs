@@ -9,7 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Job 18: storage (XXTEA, MD5 file names, damaged files); job 19: usage time; the rules of ConfigHelper and SongsHelper.
+// Storage (XXTEA, MD5 file names, damaged files), usage time, and the rules of ConfigHelper and SongsHelper.
 public class StorageTests
 {
 	const string Key = "SoltaTraEarlyLearning";
